@@ -285,7 +285,6 @@ public class player_controls_For_Cars : MonoBehaviour
 			return;
 		}
 
-		missile_time += Time.deltaTime;
 		//missile cool-down :P
 		if (flag_missile_fired) {
 			if (Time.timeScale == 1 && !rocket.rocket_exist)
@@ -323,7 +322,7 @@ public class player_controls_For_Cars : MonoBehaviour
 
 		//visit over opp lane
 		if (opposing_lane) {
-			if (player_pos.x < 29) {//NOT over opp lane
+			if (player_pos.x < 29) {//over opp lane
 				if (!opposing_lane) {
 					opposing_lane = true;
 					last_op_lane = player_pos.z;
@@ -334,8 +333,8 @@ public class player_controls_For_Cars : MonoBehaviour
 					last_op_lane = player_pos.z;
 					show_op_lane_dis = show_op_lane_dis + temp_op_lane;
 				}
-			} else {//over opp lane
-				opposing_lane = true;
+			} else {//NOT over opp lane
+				last_op_lane = player_pos.z;
 				show_op_lane_dis = 0;
 			}
 		}//end opp lane visit code
