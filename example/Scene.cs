@@ -89,17 +89,18 @@ public class Scene
 			Host.Frame (new List<KeyCode> (keys), tilt, new List<Vector2> (touches));
 			frame++;
 		}
-		if (pause) {
-			InGameGUI.is_paused = false;
-		}
 		Vector3 at = player.transform.position;
 		Animation clips = player.animator.animation;
-		return string.Format (CultureInfo.InvariantCulture,
+		string state = string.Format (CultureInfo.InvariantCulture,
 			"frame={0} speed={1:F2} x={2:F2} z={3:F2} distance={4:F2} score={5} high_speed={6:F2} opposite_lane={7:F2} missiles={8} fired={9} rocket={10} body={11} anim={12} skid={13} paused={14} time_scale={15:F2}",
 			frame, player.player_speed, at.x, at.z, player.total_distance, player.total_score, player.keep_above_hs, player.opposit_lane_dis,
 			player.missiles_avail, player.flag_missile_fired, rocket.rocket_exist, player.child.activeSelf,
 			clips.IsPlaying ("die") ? "die" : clips.IsPlaying ("drive_loop") ? "drive_loop" : "none",
 			player.brake_skidmarks, InGameGUI.is_paused, Time.timeScale);
+		if (pause) {
+			InGameGUI.is_paused = false;
+		}
+		return state;
 	}
 
 	static void Main (string[] args)
