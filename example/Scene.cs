@@ -86,7 +86,7 @@ public class Scene
 			if (i == 0 && Array.IndexOf (words, "hit") >= 0) {
 				Host.Collide (player.gameObject, ai_car);
 			}
-			Host.Frame (new List<KeyCode> (keys), tilt, new List<Vector2> (touches));
+			Host.Frame (keys, tilt, touches);
 			frame++;
 		}
 		Vector3 at = player.transform.position;
