@@ -240,6 +240,7 @@ public class player_controls_For_Cars : MonoBehaviour
 		total_distance = 0;
 		keep_above_hs = 0;
 		start_z = transform.position.z;
+		last_op_lane = start_z;
 		if (Singleton<GameController>.Instance.GetGameMode() == 2)
 		{
 			opposing_lane = true;

@@ -203,6 +203,11 @@ public class JobTests
 				Assert.InRange (scene.player.opposit_lane_dis, 0.01f, (Z (scene) - z) / 100);
 			}
 		}
+		// A car that starts in the opposite lane away from the origin gets no credit for the road before it.
+		Scene far = new Scene (0, 2, 1);
+		far.player.transform.position = new Vector3 (25, 0, 1000);
+		far.Step (1);
+		Assert.InRange (far.player.opposit_lane_dis, 0, 0.01f);
 	}
 
 	[Fact]
