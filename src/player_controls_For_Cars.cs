@@ -351,8 +351,8 @@ public class player_controls_For_Cars : MonoBehaviour
 		break_pressed = false;
 		brake_skidmarks = false;
 		if (Input.touchCount > 0) {
-			foreach (Touch toch in Input.touches) {
-				if (acc_gui.HitTest(toch.position)) {
+			foreach (Touch touch in Input.touches) {
+				if (acc_gui.HitTest(touch.position)) {
 					acc_pressed = true;
 					// temp_score goes up by one each frame per touch held on accelerate, and
 					// total_score adds temp_score/500 truncated. So the first 499 frames add
@@ -361,13 +361,13 @@ public class player_controls_For_Cars : MonoBehaviour
 					total_score = (int)(total_score + temp_score / 500);
 				}
 
-				if (break_gui.HitTest(toch.position)) {
+				if (break_gui.HitTest(touch.position)) {
 					break_pressed = true;
 					brake_skidmarks = true;
 				}
 
-				if (fire_btn.HitTest(toch.position)) {
-					if (toch.phase == TouchPhase.Began) {
+				if (fire_btn.HitTest(touch.position)) {
+					if (touch.phase == TouchPhase.Began) {
 						if (missiles_avail > 0 && !flag_missile_fired) {
 							flag_missile_fired = true;
 							Instantiate (rocket_prefab, rocket_pos.position, Quaternion.identity);
@@ -380,14 +380,14 @@ public class player_controls_For_Cars : MonoBehaviour
 				}
 
 				if (controlMode == 2) {
-					if (left_btn.HitTest (toch.position)) {
+					if (left_btn.HitTest (touch.position)) {
 						is_left = true;
 						// left_threshold grows 0.008 per frame, so the lerp reaches -0.3 after
 						// about 125 held frames. It resets to 0 once the button is released.
 						left_turn_value = Mathf.Lerp (left_turn_value, -0.3f, left_threshold);
 						gyro.x = left_turn_value;
 						left_threshold += 0.008f;
-					} else if (right_btn.HitTest (toch.position)) {
+					} else if (right_btn.HitTest (touch.position)) {
 						is_right = true;
 						right_turn_value = Mathf.Lerp (right_turn_value, 0.3f, right_threshold);
 						gyro.x = right_turn_value;
