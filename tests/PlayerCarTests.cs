@@ -25,11 +25,11 @@ public class receiver : MonoBehaviour
 	}
 }
 
-public class JobTests
+public class PlayerCarTests
 {
 	StringWriter log = new StringWriter ();
 
-	public JobTests ()
+	public PlayerCarTests ()
 	{
 		Console.SetError (log);
 		receiver.copies = 0;
